@@ -197,9 +197,7 @@ namespace MIROLIX.SGR.DataAccess
                 using (DbConnection connection = this.wdba.Database.CreateConnection())
                 {
                     connection.Open();
-                    // Amounts are sent unchanged here, not stripped of "$" and "," as InsertOne
-                    // does. A formatted value such as "$1,250" reaches the procedure as it is, so
-                    // whether it is accepted depends on the procedure.
+                    // Amounts lose "$" and "," before sending, as in InsertOne.
                     this.wdba.Database.ExecuteNonQuery(this.wdba.Database.GetStoredProcCommand("spangm_DocumentTicket_UpdateOne", new object[] { 
                         enti.IdDocumentTicket, 
                         enti.IdTicket, 
@@ -210,16 +208,16 @@ namespace MIROLIX.SGR.DataAccess
                         (object) enti.NDocument ?? DBNull.Value, 
                         enti.FechaOC.HasValue ? (object) enti.FechaOC.Value : DBNull.Value, 
                         enti.FechaEntrega.HasValue ? (object) enti.FechaEntrega.Value : DBNull.Value, 
-                        (object) enti.MontoOC ?? DBNull.Value, 
-                        (object) enti.MontoRecepcionado ?? DBNull.Value, 
+                        (object) enti.MontoOC?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
+                        (object) enti.MontoRecepcionado?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
                         enti.FechaRecepcion.HasValue ? (object) enti.FechaRecepcion.Value : DBNull.Value, 
                         enti.FechaEmision.HasValue ? (object) enti.FechaEmision.Value : DBNull.Value, 
                         enti.FechaVencimiento.HasValue ? (object) enti.FechaVencimiento.Value : DBNull.Value, 
-                        (object) enti.MontoAfecto ?? DBNull.Value, 
-                        (object) enti.MontoExento ?? DBNull.Value, 
-                        (object) enti.IVA ?? DBNull.Value, 
-                        (object) enti.OtrosImpuestos ?? DBNull.Value, 
-                        (object) enti.MontoTotal ?? DBNull.Value
+                        (object) enti.MontoAfecto?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
+                        (object) enti.MontoExento?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
+                        (object) enti.IVA?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
+                        (object) enti.OtrosImpuestos?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
+                        (object) enti.MontoTotal?.Replace("$", "").Replace(",", "") ?? DBNull.Value
                      }));
                     base.Result = new FluxResult(this.className);
                 }
