@@ -63,8 +63,14 @@ namespace MIROLIX.SGR.DataAccess
                     table = new DataTable();
                     // Load reads the reader to its end before it is closed, so the table holds the
                     // whole result set.
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -100,8 +106,14 @@ namespace MIROLIX.SGR.DataAccess
                         return null;
                     }
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -137,8 +149,14 @@ namespace MIROLIX.SGR.DataAccess
                         return null;
                     }
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }

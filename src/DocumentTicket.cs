@@ -49,8 +49,14 @@ namespace MIROLIX.SGR.DataAccess
                         return null;
                     }
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -87,8 +93,14 @@ namespace MIROLIX.SGR.DataAccess
                         return null;
                     }
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -124,8 +136,14 @@ namespace MIROLIX.SGR.DataAccess
                         return null;
                     }
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }

@@ -38,13 +38,19 @@ namespace MIROLIX.SGR.DataAccess
                 using (DbConnection connection = this.wdba.Database.CreateConnection())
                 {
                     connection.Open();
-                    // The reader is not in a using block. If Load throws, the reader is not closed
-                    // here, but disposing the connection still ends it.
+                    // The reader owns its own connection; the finally below closes both even when
+                    // Load throws.
                     DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_ccSupplier_Find_ByUser", new object[] { idUser });
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -71,8 +77,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_ccSupplier_Find_Select2", new object[] { term });
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -99,8 +111,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_ccSupplier_Find_Select2_ByUser", new object[] { term, idUser });
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -127,8 +145,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Supplier_SelectOne", new object[] { id });
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -158,8 +182,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Supplier_Find_Paginated", new object[] { draw, Start, length, orderdir, orderColumn, search, idSupplier, idCompanySize, idNacionality, idPersonality, idCompany, idStatus, null });
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -187,8 +217,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Supplier_Find_IdPaginated", new object[] { idSupplier, idCompanySize, idNacionality, idPersonality, idCompany, idStatus, null });
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -214,8 +250,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_ccSupplier_SelectByIdUser", new object[] { idUser });
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
-                    table.Load(reader);
-                    reader.Close();
+                    try
+                    {
+                        table.Load(reader);
+                    }
+                    finally
+                    {
+                        reader.Close();
+                    }
                     base.Result = new FluxResult(this.className);
                 }
             }

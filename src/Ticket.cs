@@ -71,8 +71,14 @@ namespace MIROLIX.SGR.DataAccess
                         // Load reads the whole result set into memory before the reader is closed,
                         // which is why the table stays usable after the reader and connection are
                         // gone.
-                        dt.Load(idrSelect);
-                        idrSelect.Close();
+                        try
+                        {
+                            dt.Load(idrSelect);
+                        }
+                        finally
+                        {
+                            idrSelect.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -120,8 +126,14 @@ namespace MIROLIX.SGR.DataAccess
                             return null;
                         }
                         dt = new DataTable();
-                        dt.Load(idrSelectOne);
-                        idrSelectOne.Close();
+                        try
+                        {
+                            dt.Load(idrSelectOne);
+                        }
+                        finally
+                        {
+                            idrSelectOne.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -181,8 +193,14 @@ namespace MIROLIX.SGR.DataAccess
                             return null;
                         }
                         dt = new DataTable();
-                        dt.Load(idrSelectOne);
-                        idrSelectOne.Close();
+                        try
+                        {
+                            dt.Load(idrSelectOne);
+                        }
+                        finally
+                        {
+                            idrSelectOne.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -230,8 +248,14 @@ namespace MIROLIX.SGR.DataAccess
                             return null;
                         }
                         dt = new DataTable();
-                        dt.Load(idrSelectOne);
-                        idrSelectOne.Close();
+                        try
+                        {
+                            dt.Load(idrSelectOne);
+                        }
+                        finally
+                        {
+                            idrSelectOne.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -404,8 +428,14 @@ namespace MIROLIX.SGR.DataAccess
                             return null;
                         }
                         dt = new DataTable();
-                        dt.Load(idrSelect);
-                        idrSelect.Close();
+                        try
+                        {
+                            dt.Load(idrSelect);
+                        }
+                        finally
+                        {
+                            idrSelect.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -452,8 +482,14 @@ namespace MIROLIX.SGR.DataAccess
                             return null;
                         }
                         dt = new DataTable();
-                        dt.Load(idrSelect);
-                        idrSelect.Close();
+                        try
+                        {
+                            dt.Load(idrSelect);
+                        }
+                        finally
+                        {
+                            idrSelect.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

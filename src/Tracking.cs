@@ -57,8 +57,14 @@ namespace MIROLIX.SGR.DataAccess
                             return null;
                         }
                         dt = new DataTable();
-                        dt.Load(idrSelect);
-                        idrSelect.Close();
+                        try
+                        {
+                            dt.Load(idrSelect);
+                        }
+                        finally
+                        {
+                            idrSelect.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -105,8 +111,14 @@ namespace MIROLIX.SGR.DataAccess
                             return null;
                         }
                         dt = new DataTable();
-                        dt.Load(idrSelectOne);
-                        idrSelectOne.Close();
+                        try
+                        {
+                            dt.Load(idrSelectOne);
+                        }
+                        finally
+                        {
+                            idrSelectOne.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -154,8 +166,14 @@ namespace MIROLIX.SGR.DataAccess
                             return null;
                         }
                         dt = new DataTable();
-                        dt.Load(idrSelectOne);
-                        idrSelectOne.Close();
+                        try
+                        {
+                            dt.Load(idrSelectOne);
+                        }
+                        finally
+                        {
+                            idrSelectOne.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

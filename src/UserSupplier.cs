@@ -43,8 +43,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand dbCmdSelect = wdba.Database.GetStoredProcCommand(spSelectAll);
                     IDataReader idrSelect = wdba.Database.ExecuteReader(dbCmdSelect);
                     dt = new DataTable();
-                    dt.Load(idrSelect);
-                    idrSelect.Close();
+                    try
+                    {
+                        dt.Load(idrSelect);
+                    }
+                    finally
+                    {
+                        idrSelect.Close();
+                    }
                     Result = new FluxResult(className);
                 }
             }
@@ -71,8 +77,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand dbCmdSelectOne = wdba.Database.GetStoredProcCommand(spSelectOne, idUser, idSupplier);
                     IDataReader idrSelectOne = wdba.Database.ExecuteReader(dbCmdSelectOne);
                     dt = new DataTable();
-                    dt.Load(idrSelectOne);
-                    idrSelectOne.Close();
+                    try
+                    {
+                        dt.Load(idrSelectOne);
+                    }
+                    finally
+                    {
+                        idrSelectOne.Close();
+                    }
                     Result = new FluxResult(className);
                 }
             }
@@ -98,8 +110,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand dbCmdSelect = wdba.Database.GetStoredProcCommand(spSelectByUser, idUser);
                     IDataReader idrSelect = wdba.Database.ExecuteReader(dbCmdSelect);
                     dt = new DataTable();
-                    dt.Load(idrSelect);
-                    idrSelect.Close();
+                    try
+                    {
+                        dt.Load(idrSelect);
+                    }
+                    finally
+                    {
+                        idrSelect.Close();
+                    }
                     Result = new FluxResult(className);
                 }
             }
@@ -125,8 +143,14 @@ namespace MIROLIX.SGR.DataAccess
                     DbCommand dbCmdSelect = wdba.Database.GetStoredProcCommand(spSelectBySupplier, idSupplier);
                     IDataReader idrSelect = wdba.Database.ExecuteReader(dbCmdSelect);
                     dt = new DataTable();
-                    dt.Load(idrSelect);
-                    idrSelect.Close();
+                    try
+                    {
+                        dt.Load(idrSelect);
+                    }
+                    finally
+                    {
+                        idrSelect.Close();
+                    }
                     Result = new FluxResult(className);
                 }
             }
