@@ -8,8 +8,9 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Jobs J6 to J8 against the CoreConnection database. Each test works with a user, company and
-/// suppliers of its own, so the rows of other tests and runs never count.
+/// Attachments, supplier search and user-supplier links against the CoreConnection database. Each
+/// test works with a user, company and suppliers of its own, so the rows of other tests and runs
+/// never count.
 /// </summary>
 public class CoreConnectionTests
 {
@@ -46,7 +47,7 @@ public class CoreConnectionTests
     }
 
     [Fact]
-    public void J6_Attachments_InsertSelectDelete()
+    public void Attachments_InsertSelectDelete()
     {
         long idTicket = DateTime.Now.Ticks;
         var attachments = new Attachment();
@@ -71,7 +72,7 @@ public class CoreConnectionTests
     }
 
     [Fact]
-    public void J7_SupplierSearch()
+    public void SupplierSearch()
     {
         string mine = NewSupplier("Ferretería", 1, 1), other = NewSupplier("Papelería", 2, 1);
         links.InsertOne(new Angm_UserSupplier { IdUser = key, IdSupplier = mine });
@@ -86,7 +87,7 @@ public class CoreConnectionTests
     }
 
     [Fact]
-    public void J7_SupplierSearch_ByUserOnlyThatUsers()
+    public void SupplierSearch_ByUserOnlyThatUsers()
     {
         string mine = NewSupplier("Ferretería", 1, 1), other = NewSupplier("Papelería", 2, 1);
         links.InsertOne(new Angm_UserSupplier { IdUser = key, IdSupplier = mine });
@@ -97,7 +98,7 @@ public class CoreConnectionTests
     }
 
     [Fact]
-    public void J7_SupplierSearch_FiltersNarrowAndPages()
+    public void SupplierSearch_FiltersNarrowAndPages()
     {
         string a = NewSupplier("Alfa", 1, 1), b = NewSupplier("Beta", 2, 1), c = NewSupplier("Gamma", 2, 2);
 
@@ -112,7 +113,7 @@ public class CoreConnectionTests
     }
 
     [Fact]
-    public void J8_UserSupplierLinks_AndTheSamePairTwiceRefused()
+    public void UserSupplierLinks_AndTheSamePairTwiceRefused()
     {
         var link = new Angm_UserSupplier { IdUser = key, IdSupplier = "S" + key };
         Assert.Same(link, links.InsertOne(link));

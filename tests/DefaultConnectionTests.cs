@@ -6,8 +6,8 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Jobs J1 to J5 and the failure report (J9) against the DefaultConnection database. Each test
-/// works in a company id of its own, so the rows of other tests and runs never count.
+/// Tickets, tracking, documents and the failure report against the DefaultConnection database.
+/// Each test works in a company id of its own, so the rows of other tests and runs never count.
 /// </summary>
 public class DefaultConnectionTests
 {
@@ -31,7 +31,7 @@ public class DefaultConnectionTests
     }
 
     [Fact]
-    public void J1_Tickets_InsertSelectUpdateDelete()
+    public void Tickets_InsertSelectUpdateDelete()
     {
         long id = NewTicket();
         Assert.True(id > 0);
@@ -48,7 +48,7 @@ public class DefaultConnectionTests
     }
 
     [Fact]
-    public void J2_TicketSearch_FindsByFiltersAndByIdList()
+    public void TicketSearch_FindsByFiltersAndByIdList()
     {
         long a = NewTicket(), b = NewTicket(), other = NewTicket();
         Assert.Equal(new[] { a, b, other }, Ids(Search()));
@@ -57,7 +57,7 @@ public class DefaultConnectionTests
     }
 
     [Fact]
-    public void J2_TicketSearch_MissingAnd11_11_1111DatesAreNoBound_RealDatesBound()
+    public void TicketSearch_MissingAnd11_11_1111DatesAreNoBound_RealDatesBound()
     {
         long id = NewTicket();
         Assert.Equal(new[] { id }, Ids(Search(desde: NoDate, hasta: NoDate)));
@@ -67,7 +67,7 @@ public class DefaultConnectionTests
     }
 
     [Fact]
-    public void J2_TicketSearch_FiltersNarrow()
+    public void TicketSearch_FiltersNarrow()
     {
         long open = NewTicket(1), closed = NewTicket(3, "Orden de compra atrasada");
         new DocumentTicket().InsertOne(new PritadorDocumentTicket { IdTicket = closed, IdDocumentType = 33, NDocument = "F-98765" });
@@ -81,7 +81,7 @@ public class DefaultConnectionTests
     }
 
     [Fact]
-    public void J2_TicketSearch_PagesInOrder()
+    public void TicketSearch_PagesInOrder()
     {
         long a = NewTicket(), b = NewTicket(), c = NewTicket();
         Assert.Equal(new[] { c, b }, Ids(Search(0, 2, "desc")));
@@ -90,7 +90,7 @@ public class DefaultConnectionTests
     }
 
     [Fact]
-    public void J3_TicketStatus_ChangesAndLists()
+    public void TicketStatus_ChangesAndLists()
     {
         long id = NewTicket(1);
         Assert.True(ticket.ChangesStatus(id, 2));
@@ -100,7 +100,7 @@ public class DefaultConnectionTests
     }
 
     [Fact]
-    public void J4_Tracking_History()
+    public void Tracking_History()
     {
         long id = NewTicket();
         var tracking = new Tracking();
@@ -119,7 +119,7 @@ public class DefaultConnectionTests
     }
 
     [Fact]
-    public void J5_Documents_AmountsStoredAsNumbersOnInsertAndUpdate()
+    public void Documents_AmountsStoredAsNumbersOnInsertAndUpdate()
     {
         long id = NewTicket();
         var documents = new DocumentTicket();
@@ -143,7 +143,7 @@ public class DefaultConnectionTests
     }
 
     [Fact]
-    public void J9_RefusedCallsReturnNullFalseOrZero_AndResultNamesClassAndError()
+    public void RefusedCallsReturnNullFalseOrZero_AndResultNamesClassAndError()
     {
         Assert.Equal(0, NewTicket(idStatus: 99));
         Assert.Equal("MIROLIX.SGR.DataAccess.Ticket", ticket.Result.ClassName);
