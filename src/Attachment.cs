@@ -47,9 +47,7 @@ namespace MIROLIX.SGR.DataAccess
                     IDataReader reader = null;
                     try
                     {
-                        // The literal repeats the spSelectAll constant, so renaming the procedure
-                        // means changing both.
-                        storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Attachment_SelectAll", new object[0]);
+                        storedProcCommand = this.wdba.Database.GetStoredProcCommand(spSelectAll);
                         reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     }
                     catch (Exception exception)
@@ -97,7 +95,7 @@ namespace MIROLIX.SGR.DataAccess
                     IDataReader reader = null;
                     try
                     {
-                        storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Attachment_SelectOne", new object[] { id });
+                        storedProcCommand = this.wdba.Database.GetStoredProcCommand(spSelectOne, id);
                         reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     }
                     catch (Exception exception)
@@ -140,7 +138,7 @@ namespace MIROLIX.SGR.DataAccess
                     IDataReader reader = null;
                     try
                     {
-                        storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Attachment_SelectByTicket", new object[] { idTicket });
+                        storedProcCommand = this.wdba.Database.GetStoredProcCommand(spSelectIdTicket, idTicket);
                         reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     }
                     catch (Exception exception)
@@ -182,7 +180,7 @@ namespace MIROLIX.SGR.DataAccess
                     // Values are bound by position, so their order must match the procedure's
                     // parameter list. Null references and a FileSize without a value are sent as
                     // DBNull. IdAttachment, IdTicket and CreatedAt are always passed as they are.
-                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Attachment_InsertOne", new object[] { entity.IdAttachment, entity.IdTicket, entity.ContainerName, (object) entity.FileName ?? DBNull.Value, (object) entity.FileContent ?? DBNull.Value, (object) entity.URLBlod ?? DBNull.Value, (object) entity.ContentType ?? DBNull.Value, (entity.FileSize.HasValue ? ((object) entity.FileSize.Value) : DBNull.Value), (object) entity.Description ?? DBNull.Value, entity.CreatedAt, (object) entity.UserUpload ?? DBNull.Value });
+                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spInsertOne, entity.IdAttachment, entity.IdTicket, entity.ContainerName, (object) entity.FileName ?? DBNull.Value, (object) entity.FileContent ?? DBNull.Value, (object) entity.URLBlod ?? DBNull.Value, (object) entity.ContentType ?? DBNull.Value, (entity.FileSize.HasValue ? ((object) entity.FileSize.Value) : DBNull.Value), (object) entity.Description ?? DBNull.Value, entity.CreatedAt, (object) entity.UserUpload ?? DBNull.Value);
                     try
                     {
                         this.wdba.Database.ExecuteNonQuery(storedProcCommand);
@@ -219,7 +217,7 @@ namespace MIROLIX.SGR.DataAccess
                     connection.Open();
                     try
                     {
-                        DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Attachment_DeleteOne", new object[] { id });
+                        DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spDeleteOne, id);
                         this.wdba.Database.ExecuteNonQuery(storedProcCommand);
                         base.Result = new FluxResult(this.className);
                     }
@@ -250,7 +248,7 @@ namespace MIROLIX.SGR.DataAccess
                     connection.Open();
                     try
                     {
-                        DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Attachment_DeleteByTicket", new object[] { idTicket });
+                        DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spDeleteByTicket, idTicket);
                         this.wdba.Database.ExecuteNonQuery(storedProcCommand);
                         base.Result = new FluxResult(this.className);
                     }

@@ -39,8 +39,7 @@ namespace MIROLIX.SGR.DataAccess
                     IDataReader reader = null;
                     try
                     {
-                        // The literal must stay in step with the spSelectAll constant.
-                        storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_DocumentTicket_SelectAll", new object[0]);
+                        storedProcCommand = this.wdba.Database.GetStoredProcCommand(spSelectAll);
                         reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     }
                     catch (Exception exception)
@@ -84,7 +83,7 @@ namespace MIROLIX.SGR.DataAccess
                     IDataReader reader = null;
                     try
                     {
-                        storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_DocumentTicket_SelectOne", new object[] { IdDocumentTicket });
+                        storedProcCommand = this.wdba.Database.GetStoredProcCommand(spSelectOne, IdDocumentTicket);
                         reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     }
                     catch (Exception exception)
@@ -127,7 +126,7 @@ namespace MIROLIX.SGR.DataAccess
                     IDataReader reader = null;
                     try
                     {
-                        storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_DocumentTicket_SelectByTicket", new object[] { idTicket });
+                        storedProcCommand = this.wdba.Database.GetStoredProcCommand(spSelectByTicket, idTicket);
                         reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     }
                     catch (Exception exception)
@@ -171,7 +170,7 @@ namespace MIROLIX.SGR.DataAccess
                     // as "1250000". A "." is kept, so the database's own parsing decides how a
                     // decimal separator is read. Null amounts and dates without a value become
                     // DBNull.
-                    this.wdba.Database.ExecuteNonQuery(this.wdba.Database.GetStoredProcCommand("spangm_DocumentTicket_InsertOne", new object[] { 
+                    this.wdba.Database.ExecuteNonQuery(this.wdba.Database.GetStoredProcCommand(spInsertOne,
                         enti.IdDocumentTicket, 
                         enti.IdTicket, 
                         enti.IdDocumentType, 
@@ -190,8 +189,7 @@ namespace MIROLIX.SGR.DataAccess
                         (object) enti.MontoExento?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
                         (object) enti.IVA?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
                         (object) enti.OtrosImpuestos?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
-                        (object) enti.MontoTotal?.Replace("$", "").Replace(",", "") ?? DBNull.Value
-                     }));
+                        (object) enti.MontoTotal?.Replace("$", "").Replace(",", "") ?? DBNull.Value));
                     // Everything runs inside one try, so any error, including a failure to open
                     // the connection, ends in the single catch below.
                     base.Result = new FluxResult(this.className);
@@ -216,7 +214,7 @@ namespace MIROLIX.SGR.DataAccess
                 {
                     connection.Open();
                     // Amounts lose "$" and "," before sending, as in InsertOne.
-                    this.wdba.Database.ExecuteNonQuery(this.wdba.Database.GetStoredProcCommand("spangm_DocumentTicket_UpdateOne", new object[] { 
+                    this.wdba.Database.ExecuteNonQuery(this.wdba.Database.GetStoredProcCommand(spUpdateOne,
                         enti.IdDocumentTicket, 
                         enti.IdTicket, 
                         enti.IdDocumentType, 
@@ -235,8 +233,7 @@ namespace MIROLIX.SGR.DataAccess
                         (object) enti.MontoExento?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
                         (object) enti.IVA?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
                         (object) enti.OtrosImpuestos?.Replace("$", "").Replace(",", "") ?? DBNull.Value, 
-                        (object) enti.MontoTotal?.Replace("$", "").Replace(",", "") ?? DBNull.Value
-                     }));
+                        (object) enti.MontoTotal?.Replace("$", "").Replace(",", "") ?? DBNull.Value));
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -258,7 +255,7 @@ namespace MIROLIX.SGR.DataAccess
                 using (DbConnection connection = this.wdba.Database.CreateConnection())
                 {
                     connection.Open();
-                    this.wdba.Database.ExecuteNonQuery(this.wdba.Database.GetStoredProcCommand("spangm_DocumentTicket_DeleteOne", new object[] { id }));
+                    this.wdba.Database.ExecuteNonQuery(this.wdba.Database.GetStoredProcCommand(spDeleteOne, id));
                     base.Result = new FluxResult(this.className);
                 }
             }
@@ -280,7 +277,7 @@ namespace MIROLIX.SGR.DataAccess
                 using (DbConnection connection = this.wdba.Database.CreateConnection())
                 {
                     connection.Open();
-                    this.wdba.Database.ExecuteNonQuery(this.wdba.Database.GetStoredProcCommand("spangm_DocumentTicket_DeleteByTicketId", new object[] { IdTicket }));
+                    this.wdba.Database.ExecuteNonQuery(this.wdba.Database.GetStoredProcCommand(spDeleteByIdTicket, IdTicket));
                     base.Result = new FluxResult(this.className);
                 }
             }

@@ -12,7 +12,7 @@ namespace MIROLIX.SGR.DataAccess
     /// </summary>
     public class Supplier : CommonDataAccess
     {
-        private const string spFindSelect = "spangm_ccSupplier_Find_ByUser";
+        private const string spFindByUser = "spangm_ccSupplier_Find_ByUser";
         private const string spFindSelect2 = "spangm_ccSupplier_Find_Select2";
         private const string spFindSelect2ByUser = "spangm_ccSupplier_Find_Select2_ByUser";
         private const string spFind_Paginated = "spsgr_Supplier_Find_Paginated";
@@ -40,7 +40,7 @@ namespace MIROLIX.SGR.DataAccess
                     connection.Open();
                     // The reader owns its own connection; the finally below closes both even when
                     // Load throws.
-                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_ccSupplier_Find_ByUser", new object[] { idUser });
+                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spFindByUser, idUser);
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
                     try
@@ -74,7 +74,7 @@ namespace MIROLIX.SGR.DataAccess
                 using (DbConnection connection = this.wdba.Database.CreateConnection())
                 {
                     connection.Open();
-                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_ccSupplier_Find_Select2", new object[] { term });
+                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spFindSelect2, term);
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
                     try
@@ -108,7 +108,7 @@ namespace MIROLIX.SGR.DataAccess
                 using (DbConnection connection = this.wdba.Database.CreateConnection())
                 {
                     connection.Open();
-                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_ccSupplier_Find_Select2_ByUser", new object[] { term, idUser });
+                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spFindSelect2ByUser, term, idUser);
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
                     try
@@ -142,7 +142,7 @@ namespace MIROLIX.SGR.DataAccess
                 using (DbConnection connection = this.wdba.Database.CreateConnection())
                 {
                     connection.Open();
-                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Supplier_SelectOne", new object[] { id });
+                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spSelectOne, id);
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
                     try
@@ -179,7 +179,7 @@ namespace MIROLIX.SGR.DataAccess
                     // The trailing null fills a thirteenth procedure parameter, so the value count
                     // matches the parameter list. Dropping it would misalign the positional
                     // binding.
-                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Supplier_Find_Paginated", new object[] { draw, Start, length, orderdir, orderColumn, search, idSupplier, idCompanySize, idNacionality, idPersonality, idCompany, idStatus, null });
+                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spFind_Paginated, draw, Start, length, orderdir, orderColumn, search, idSupplier, idCompanySize, idNacionality, idPersonality, idCompany, idStatus, null);
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
                     try
@@ -214,7 +214,7 @@ namespace MIROLIX.SGR.DataAccess
                     connection.Open();
                     // As in FindPaginated, the final null fills a last procedure parameter so the
                     // positional binding lines up.
-                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spsgr_Supplier_Find_IdPaginated", new object[] { idSupplier, idCompanySize, idNacionality, idPersonality, idCompany, idStatus, null });
+                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spFind_IdPaginated, idSupplier, idCompanySize, idNacionality, idPersonality, idCompany, idStatus, null);
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
                     try
@@ -247,7 +247,7 @@ namespace MIROLIX.SGR.DataAccess
                 using (DbConnection connection = this.wdba.Database.CreateConnection())
                 {
                     connection.Open();
-                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand("spangm_ccSupplier_SelectByIdUser", new object[] { idUser });
+                    DbCommand storedProcCommand = this.wdba.Database.GetStoredProcCommand(spSelectByIdUser, idUser);
                     IDataReader reader = this.wdba.Database.ExecuteReader(storedProcCommand);
                     table = new DataTable();
                     try
