@@ -72,9 +72,9 @@ namespace MIROLIX.SGR.DataAccess
                     base.Result = new FluxResult(this.className);
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                base.Result = new FluxResult(this.className, exception2);
+                base.Result = new FluxResult(this.className, exception);
                 return null;
             }
             return table;
@@ -115,9 +115,9 @@ namespace MIROLIX.SGR.DataAccess
                     base.Result = new FluxResult(this.className);
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                base.Result = new FluxResult(this.className, exception2);
+                base.Result = new FluxResult(this.className, exception);
                 return null;
             }
             return table;
@@ -158,9 +158,9 @@ namespace MIROLIX.SGR.DataAccess
                     base.Result = new FluxResult(this.className);
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                base.Result = new FluxResult(this.className, exception2);
+                base.Result = new FluxResult(this.className, exception);
                 return null;
             }
             return table;
@@ -197,9 +197,9 @@ namespace MIROLIX.SGR.DataAccess
                     }
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                base.Result = new FluxResult(this.className, exception2);
+                base.Result = new FluxResult(this.className, exception);
                 return null;
             }
             return entity;
@@ -228,9 +228,9 @@ namespace MIROLIX.SGR.DataAccess
                     }
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                base.Result = new FluxResult(this.className, exception2);
+                base.Result = new FluxResult(this.className, exception);
                 return false;
             }
             return true;
@@ -259,9 +259,9 @@ namespace MIROLIX.SGR.DataAccess
                     }
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                base.Result = new FluxResult(this.className, exception2);
+                base.Result = new FluxResult(this.className, exception);
                 return false;
             }
             return true;

@@ -59,9 +59,9 @@ namespace MIROLIX.SGR.DataAccess
                     base.Result = new FluxResult(this.className);
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                base.Result = new FluxResult(this.className, exception2);
+                base.Result = new FluxResult(this.className, exception);
                 return null;
             }
             return table;
@@ -103,9 +103,9 @@ namespace MIROLIX.SGR.DataAccess
                     base.Result = new FluxResult(this.className);
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                base.Result = new FluxResult(this.className, exception2);
+                base.Result = new FluxResult(this.className, exception);
                 return null;
             }
             return table;
@@ -146,9 +146,9 @@ namespace MIROLIX.SGR.DataAccess
                     base.Result = new FluxResult(this.className);
                 }
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                base.Result = new FluxResult(this.className, exception2);
+                base.Result = new FluxResult(this.className, exception);
                 return null;
             }
             return table;
